@@ -10,8 +10,6 @@ using Talrenia.Contact.Models;
 using Talrenia.Common;
 using Talrenia.Common.EFCore;
 using Talrenia.Common.Excel;
-using Talrenia.Common.Excel.Exceptions;
-using Talrenia.Common.Excel.Models.Upload;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
