@@ -173,6 +173,7 @@ namespace Talrenia.Contact.Imports
                             // The pre-increment both moves past the bad row and gives its
                             // one-based line number.
                             report.Add($"Error-Line{++currentRow}", message);
+                            failureCount++;
                         }
                     }
 
@@ -268,7 +269,7 @@ namespace Talrenia.Contact.Imports
                         }
                         catch (Microsoft.EntityFrameworkCore.DbUpdateException ex)
                         {
-                            string message = ex.InnerException.InnerException.Message;
+                            string message = ex.InnerException.Message;
                             report.Add($"Error-Line{i.RowNumber + 1}", message);
                             failureCount++;
                             if (contact != null)

@@ -133,15 +133,18 @@ namespace Talrenia.Contact.Tests
         }
 
         [Fact]
-        public void ReportsACellThatDoesNotParse()
+        public void ReportsCellsThatDoNotParseAndRowsTheDatabaseRefuses()
         {
             var report = Import(1, Header,
                 new object[] { "x", "Ann", "Lee", true, "a@example.com" },
                 new object[] { 1d, "Bob", "Ray", "maybe", "b@example.com" },
+                new object[] { 1d, "Eve", "Poe", true, null },
                 new object[] { 1d, "Cal", "Moe", true, "c@example.com" });
 
             Assert.Contains("'x'", report["Error-Line2"]);
             Assert.Contains("maybe", report["Error-Line3"]);
+            Assert.Contains("NOT NULL", report["Error-Line4"]);
+            Assert.Equal(Summary(4, 1, 3), report["Success"]);
             Assert.Equal("Cal", Assert.Single(db.Contact).FirstName);
         }
     }
