@@ -66,12 +66,7 @@ namespace Talrenia.Common.Excel
         /// </summary>
         protected bool ParseBool(IRow row, int column)
         {
-            ICell cell = row.GetCell(column);
-            if (cell != null && cell.CellType == CellType.Boolean)
-            {
-                return cell.BooleanCellValue;
-            }
-
+            // A boolean cell shows as TRUE or FALSE.
             string text = ParseString(row, column);
             return text != null && bool.Parse(text);
         }
