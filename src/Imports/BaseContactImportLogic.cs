@@ -234,7 +234,7 @@ namespace Talrenia.Contact.Imports
                                 contact.MobilePhone = i.MobilePhone;
                                 contact.OfficePhone = i.OfficePhone;
                                 contact.TitleCode = !string.IsNullOrWhiteSpace(i.TitleCode) 
-                                    ? db.CodeTitle.Where(a => a.Code == i.TitleCode || a.Description == i.TitleCode).FirstOrDefault().Code 
+                                    ? db.CodeTitle.Where(a => a.Code.Trim() == i.TitleCode || a.Description.Trim() == i.TitleCode).FirstOrDefault().Code 
                                     : null;
 
                                 db.Contact.Add(contact);

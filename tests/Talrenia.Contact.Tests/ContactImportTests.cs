@@ -120,6 +120,10 @@ namespace Talrenia.Contact.Tests
         [Fact]
         public void AddsUnmatchedTitlesAndMatchesByCodeOrDescription()
         {
+            // A stored description with padding still matches its trimmed text.
+            db.CodeTitle.Find("MGR").Description = " Manager ";
+            db.SaveChanges();
+
             var report = Import(1, Header,
                 new object[] { null, "Ann", "Lee", true, "a@example.com", null, null, "Manager" },
                 new object[] { null, "Bob", "Ray", true, "b@example.com", null, null, "MGR" },
