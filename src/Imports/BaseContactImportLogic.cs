@@ -298,10 +298,10 @@ namespace Talrenia.Contact.Imports
 
                     // "Attempted" is the sheet's last row index, so blank rows also count toward
                     // it.
-                    report.Add($"Success",
-                        $"Records Attempted: {rows.ToString()}\n" +
-                        $"Records Imported: {successCount.ToString()}\n" +
-                        $"Records Rejected: {failureCount.ToString()}"
+                    report.Add("Success",
+                        $"Records Attempted: {rows}\n" +
+                        $"Records Imported: {successCount}\n" +
+                        $"Records Rejected: {failureCount}"
                     );
                     return report;
                     #endregion
