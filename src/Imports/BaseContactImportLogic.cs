@@ -169,10 +169,9 @@ namespace Talrenia.Contact.Imports
                         }
                         catch (Exception ex)
                         {
-                            string message = ex.Message;
                             // The pre-increment both moves past the bad row and gives its
                             // one-based line number.
-                            report.Add($"Error-Line{++currentRow}", message);
+                            report.Add($"Error-Line{++currentRow}", ex.Message);
                             failureCount++;
                         }
                     }
@@ -269,8 +268,7 @@ namespace Talrenia.Contact.Imports
                         }
                         catch (Microsoft.EntityFrameworkCore.DbUpdateException ex)
                         {
-                            string message = ex.InnerException.Message;
-                            report.Add($"Error-Line{i.RowNumber + 1}", message);
+                            report.Add($"Error-Line{i.RowNumber + 1}", ex.InnerException.Message);
                             failureCount++;
                             if (contact != null)
                             {
@@ -283,9 +281,7 @@ namespace Talrenia.Contact.Imports
                         }
                         catch (System.Exception ex)
                         {
-
-                            string message = ex.Message;
-                            report.Add($"Error-Line{i.RowNumber + 1}", message);
+                            report.Add($"Error-Line{i.RowNumber + 1}", ex.Message);
                             failureCount++;
                             if (contact != null)
                             {
